@@ -136,9 +136,14 @@ namespace ML
             if (DsoLoopbackConnectNeedsBertReset != null && !IsExecutingDsoLoopbackConnectNeedsBertReset)
             {
                 IsExecutingDsoLoopbackConnectNeedsBertReset = true;
-                // When a handler throws, the flag is never cleared and later raises are ignored.
-                DsoLoopbackConnectNeedsBertReset(null, null);
-                IsExecutingDsoLoopbackConnectNeedsBertReset = false;
+                try
+                {
+                    DsoLoopbackConnectNeedsBertReset(null, null);
+                }
+                finally
+                {
+                    IsExecutingDsoLoopbackConnectNeedsBertReset = false;
+                }
             }
         }
 
@@ -149,8 +154,14 @@ namespace ML
             if (BertLineRateStarting != null && !IsExecutingBertLineRateStarting)
             {
                 IsExecutingBertLineRateStarting = true;
-                BertLineRateStarting(null, null);
-                IsExecutingBertLineRateStarting = false;
+                try
+                {
+                    BertLineRateStarting(null, null);
+                }
+                finally
+                {
+                    IsExecutingBertLineRateStarting = false;
+                }
             }
         }
 
@@ -161,8 +172,14 @@ namespace ML
             if (BertLineRateComplete != null && !IsExecutingBertLineRateComplete)
             {
                 IsExecutingBertLineRateComplete = true;
-                BertLineRateComplete(null, null);
-                IsExecutingBertLineRateComplete = false;
+                try
+                {
+                    BertLineRateComplete(null, null);
+                }
+                finally
+                {
+                    IsExecutingBertLineRateComplete = false;
+                }
             }
         }
 

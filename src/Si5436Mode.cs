@@ -1,0 +1,6 @@
+namespace ML
+{
+    public enum Si5436Mode
+    {
+    };
+}

@@ -1,0 +1,7 @@
+namespace ML
+{
+    public enum THDChannel
+    {
+        Unsupported
+    };
+}
