@@ -11,7 +11,7 @@ namespace ML
 {
     public class ML_Wrapper
     {
-        ushort instance = new ushort();
+        ushort instance = 0;
         /// <summary>
         /// Chosen once per process; every api call below routes to the x86 or x64 entry points by
         /// pointer size.
