@@ -48,13 +48,13 @@ namespace ML
         /// Serialize an object into TextWriter
         /// </summary>
         /// <param name="obj">Variable to serialize</param>
-        /// <param name="rtr">TextWriter object</param>
-        public static void Serialize(object obj, TextWriter rtr)
+        /// <param name="wtr">TextWriter object</param>
+        public static void Serialize(object obj, TextWriter wtr)
         {
             // The runtime type is used rather than the declared type, so derived objects serialize
             // with all their fields.
             XmlSerializer serializer = new XmlSerializer(obj.GetType());
-            serializer.Serialize(rtr, obj);
+            serializer.Serialize(wtr, obj);
         }
 
 
@@ -65,9 +65,9 @@ namespace ML
         /// <param name="sb">Object as a StringBuilder type.</param>
         public static T DeSerialize<T>(StringBuilder sb) where T : new()
         {
-            using (StringReader sw = new StringReader(sb.ToString()))
+            using (StringReader sr = new StringReader(sb.ToString()))
             {
-                return DeSerialize<T>(sw);
+                return DeSerialize<T>(sr);
             }
         }
 
@@ -86,9 +86,9 @@ namespace ML
             // new() constraint is needed.
             if (File.Exists(fileName))
             {
-                using (StreamReader sw = new StreamReader(fileName))
+                using (StreamReader sr = new StreamReader(fileName))
                 {
-                    dsValue = DeSerialize<T>(sw);
+                    dsValue = DeSerialize<T>(sr);
                 }
             }
             else
