@@ -78,8 +78,6 @@ namespace ML
         /// <param name="fileName">File containing the xml serialized object</param>
         public static T DeSerialize<T>(string fileName) where T : new()
         {
-            T dsValue;
-
             fileName = GetFolderWithPath(fileName);
 
             // A missing file gives a default-constructed T, not an exception; this is why the
@@ -88,13 +86,11 @@ namespace ML
             {
                 using (StreamReader sr = new StreamReader(fileName))
                 {
-                    dsValue = DeSerialize<T>(sr);
+                    return DeSerialize<T>(sr);
                 }
             }
             else
                 return new T();
-
-            return dsValue;
         }
 
         public static T DeSerialize<T>(TextReader rdr) where T : new()
